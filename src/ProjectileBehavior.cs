@@ -65,24 +65,7 @@ public class ProjectileBehavior : MonoBehaviour
             //Create explosion & Change scale
             Instantiate(projectileExplosion, transform.position, Quaternion.identity).setSize(explosionScale);
             
-            //Find enemy player (multiple if we have more players
-            GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
-            
-            //For each enemy player..
-            foreach(GameObject player in players)
-            {
-                //If within explosion radius..
-                if(Vector3.Distance(transform.position, player.transform.position) <= explosionRadius)
-                {
-                    //Take damage.
-                    HasHealth playerHealth = player.GetComponent<HasHealth>();
-                    if (playerHealth != null)
-                    {
-                        playerHealth.ChangeHearts(projectileDamage);
-                        EventBus.Publish(new PlayerHealthChangedEvent(player.GetComponent<PlayerMovement>().getPlayerNum(), projectileDamage, playerHealth.GetHearts()));
-                    }
-                }
-            }
+            DamagePlayersInRadius(transform.position, explosionRadius, projectileDamage);
 
             //Unsubscribe from Event
             EventBus.Unsubscribe(playerDiedSubscription);
@@ -115,6 +98,30 @@ public class ProjectileBehavior : MonoBehaviour
             Vector3 newVector = Vector3.Reflect(lastVelocity.normalized, normal);
             // The speed is reset to 10 so the bounce never loses or gains speed.
             rb2d.velocity = newVector.normalized * projectileSpeed;
+        }
+    }
+
+
+    //Costs every player within the radius of the position the damage (BombBehavior's blast too)
+    public static void DamagePlayersInRadius(Vector3 position, float radius, int damage)
+    {
+        //Find enemy player (multiple if we have more players
+        GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+        
+        //For each enemy player..
+        foreach(GameObject player in players)
+        {
+            //If within explosion radius..
+            if(Vector3.Distance(position, player.transform.position) <= radius)
+            {
+                //Take damage.
+                HasHealth playerHealth = player.GetComponent<HasHealth>();
+                if (playerHealth != null)
+                {
+                    playerHealth.ChangeHearts(damage);
+                    EventBus.Publish(new PlayerHealthChangedEvent(player.GetComponent<PlayerMovement>().getPlayerNum(), damage, playerHealth.GetHearts()));
+                }
+            }
         }
     }
 
