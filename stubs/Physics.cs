@@ -109,10 +109,11 @@ namespace UnityEngine
                 {
                     foreach (BoxCollider2D wall in boxes.Where(w => !w.isTrigger && w.GetComponent<Rigidbody2D>() == null))
                     {
-                        Vector2 depth = Depth(box, wall), normal = Normal(box, wall);
+                        Vector2 depth = Depth(box, wall);
                         if (depth.x > 0 && depth.y > 0)
                         {
                             //Back the way it came
+                            Vector2 normal = Normal(box, wall);
                             normal = Vector2.Dot(body.velocity, normal) > 0 ? normal * -1 : normal;
                             body.transform.position += normal * MathF.Min(depth.x, depth.y);
                             body.velocity -= normal * MathF.Min(Vector2.Dot(body.velocity, normal), 0);
