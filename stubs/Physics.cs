@@ -101,13 +101,14 @@ namespace UnityEngine
         internal static void Simulate()
         {
             BoxCollider2D[] boxes = Object.FindObjectsOfType<BoxCollider2D>();
+            BoxCollider2D[] walls = boxes.Where(w => !w.isTrigger && w.GetComponent<Rigidbody2D>() == null).ToArray();
             foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
             {
                 body.velocity.y += gravity * body.gravityScale * Time.fixedDeltaTime;
                 body.transform.position += body.velocity * Time.fixedDeltaTime;
                 foreach (BoxCollider2D box in body.gameObject.components.OfType<BoxCollider2D>().Where(b => !b.isTrigger))
                 {
-                    foreach (BoxCollider2D wall in boxes.Where(w => !w.isTrigger && w.GetComponent<Rigidbody2D>() == null))
+                    foreach (BoxCollider2D wall in walls)
                     {
                         Vector2 depth = Depth(box, wall);
                         if (depth.x > 0 && depth.y > 0)
