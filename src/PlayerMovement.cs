@@ -48,16 +48,17 @@ public class PlayerMovement : MonoBehaviour
 
     public ProjectileBehavior BulletPrefab;
     public BombBehavior BombPrefab;
+    private Subscription<PlayerDiedEvent> playerDiedSubscription;
+    private Subscription<LevelStartEvent> levelStartSubscription;
+    private Subscription<ItemPickedUpEvent> itemPickedUpSubscription;
 
 
     //Get Layer Mask, set PlayerControls to false
     private void Awake()
     {
-        // These subscriptions are never removed here, so the bus keeps calling this component
-        // after it is destroyed.
-        EventBus.Subscribe<PlayerDiedEvent>(_PlayerDied);
-        EventBus.Subscribe<LevelStartEvent>(_StartLevel);
-        EventBus.Subscribe<ItemPickedUpEvent>(_ItemPickedUp);
+        playerDiedSubscription = EventBus.Subscribe<PlayerDiedEvent>(_PlayerDied);
+        levelStartSubscription = EventBus.Subscribe<LevelStartEvent>(_StartLevel);
+        itemPickedUpSubscription = EventBus.Subscribe<ItemPickedUpEvent>(_ItemPickedUp);
         groundLayer = LayerMask.GetMask("StageWalls");
         // Overwrites the serialized values, so Inspector edits to speed and jump force have no
         // effect; _StartLevel sets speed again per mode.
@@ -314,5 +315,12 @@ public class PlayerMovement : MonoBehaviour
     public void setPlayerMovementSpeed(float newSpeed)
     {
         playerMovementSpeed = newSpeed;
+    }
+
+    private void OnDestroy()
+    {
+        EventBus.Unsubscribe(playerDiedSubscription);
+        EventBus.Unsubscribe(levelStartSubscription);
+        EventBus.Unsubscribe(itemPickedUpSubscription);
     }
 }

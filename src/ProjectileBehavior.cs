@@ -145,6 +145,11 @@ public class ProjectileBehavior : MonoBehaviour
         ricochet = value;
     }
 
+    private void OnDestroy()
+    {
+        EventBus.Unsubscribe(playerDiedSubscription);
+    }
+
     //Update Last Velocity
     private void Update()
     {

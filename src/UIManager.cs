@@ -16,15 +16,20 @@ public class UIManager : MonoBehaviour
     private TextMeshProUGUI p1bombs;
     private TextMeshProUGUI p2bombs;
     private TextMeshProUGUI endingText;
+    private Subscription<PlayerHealthChangedEvent> playerHealthChangedSubscription;
+    private Subscription<GameOverEvent> gameOverSubscription;
+    private Subscription<LevelLoadEvent> levelLoadSubscription;
+    private Subscription<PlayerDiedEvent> playerDiedSubscription;
+    private Subscription<BombsChangedEvent> bombsChangedSubscription;
 
     // Start is called before the first frame update
     void Start()
     {
-        EventBus.Subscribe<PlayerHealthChangedEvent>(_PlayerHealthChange);
-        EventBus.Subscribe<GameOverEvent>(_GameOver);
-        EventBus.Subscribe<LevelLoadEvent>(_LevelLoad);
-        EventBus.Subscribe<PlayerDiedEvent>(_RoundOver);
-        EventBus.Subscribe<BombsChangedEvent>(_ChangeBombs);
+        playerHealthChangedSubscription = EventBus.Subscribe<PlayerHealthChangedEvent>(_PlayerHealthChange);
+        gameOverSubscription = EventBus.Subscribe<GameOverEvent>(_GameOver);
+        levelLoadSubscription = EventBus.Subscribe<LevelLoadEvent>(_LevelLoad);
+        playerDiedSubscription = EventBus.Subscribe<PlayerDiedEvent>(_RoundOver);
+        bombsChangedSubscription = EventBus.Subscribe<BombsChangedEvent>(_ChangeBombs);
         texts = GetComponentsInChildren<TextMeshProUGUI>();
         
         p1rounds = texts[0];
@@ -119,5 +124,14 @@ public class UIManager : MonoBehaviour
         {
             p2bombs.text = "x" + bombsChangedEvent.newBombTotal;
         }
+    }
+
+    private void OnDestroy()
+    {
+        EventBus.Unsubscribe(playerHealthChangedSubscription);
+        EventBus.Unsubscribe(gameOverSubscription);
+        EventBus.Unsubscribe(levelLoadSubscription);
+        EventBus.Unsubscribe(playerDiedSubscription);
+        EventBus.Unsubscribe(bombsChangedSubscription);
     }
 }

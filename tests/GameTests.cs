@@ -29,6 +29,10 @@ public class GameTests
         Assert.Contains("text: Use the right joystick to aim and right bumper to shoot!", shows[2]);
         Assert.Contains("Player(Clone) (-7.50, -4.20)", shows[3]);
         Assert.EndsWith("Loaded scene MainMenu\n", shows[3]);
+        int bombsChanged = 0;
+        EventBus.Subscribe<BombsChangedEvent>(e => bombsChanged++);
+        EventBus.Publish(new ItemPickedUpEvent(1, ItemType.Bombs));
+        Assert.Equal(0, bombsChanged);
     }
 
     [Fact]
