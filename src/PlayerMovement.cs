@@ -103,7 +103,7 @@ public class PlayerMovement : MonoBehaviour
     {
         // Groundedness comes only from a 1 unit ray straight down from the pivot against
         // StageWalls; a standing player needs their pivot within that distance of the floor.
-        RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.down, raycastDistance, (int)groundLayer);
+        RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.down, raycastDistance, groundLayer);
         Debug.DrawRay(transform.position, Vector2.down * raycastDistance, Color.red);
         isGrounded = hit.collider != null;
         Vector2 newPosition = (movementInputValue * playerMovementSpeed * Time.fixedDeltaTime);
