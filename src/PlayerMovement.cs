@@ -95,8 +95,8 @@ public class PlayerMovement : MonoBehaviour
     {
         // Speed is multiplied by the fixed step, so 300 * 0.02 gives a velocity of 6 units per
         // second at full tilt with the default 50 Hz step.
-        Vector2 newPosition = (movementInputValue * playerMovementSpeed * Time.fixedDeltaTime);
-        rb2d.velocity = newPosition;
+        Vector2 newVelocity = (movementInputValue * playerMovementSpeed * Time.fixedDeltaTime);
+        rb2d.velocity = newVelocity;
     }
     //Moves Player based on joystick input
     private void platformerMovementLogic()
@@ -106,12 +106,12 @@ public class PlayerMovement : MonoBehaviour
         RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.down, raycastDistance, groundLayer);
         Debug.DrawRay(transform.position, Vector2.down * raycastDistance, Color.red);
         isGrounded = hit.collider != null;
-        Vector2 newPosition = (movementInputValue * playerMovementSpeed * Time.fixedDeltaTime);
+        Vector2 newVelocity = (movementInputValue * playerMovementSpeed * Time.fixedDeltaTime);
         // Keeps the current vertical velocity so gravity and jumps are not overwritten; stick Y is
         // ignored in this mode.
-        newPosition = new Vector2(newPosition.x, rb2d.velocity.y);
+        newVelocity = new Vector2(newVelocity.x, rb2d.velocity.y);
 
-        rb2d.velocity = newPosition;
+        rb2d.velocity = newVelocity;
     }
         //Called every fixed frame
         private void FixedUpdate()
