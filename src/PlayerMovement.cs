@@ -218,9 +218,9 @@ public class PlayerMovement : MonoBehaviour
 
     }
     //Gets a position away from the player in the given direction, scaled by the given distance
-    private Vector3 GetScaledPosition(Vector2 direction, float triggerPressure)
+    private Vector3 GetScaledPosition(Vector2 direction, float distance)
     {
-        Vector3 offset = new Vector3(direction.x, direction.y, 0) * triggerPressure;
+        Vector3 offset = new Vector3(direction.x, direction.y, 0) * distance;
         return transform.position + offset;
     }
     //Shoot function
