@@ -85,8 +85,7 @@ public class PlayerMovement : MonoBehaviour
         // input (1, 0.3) is about 16.7 degrees and rounds to 22.5.
         float deg = Mathf.Round(Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg / 22.5f) * 22.5f;
         float rad = deg * Mathf.Deg2Rad;
-        Vector2 v = new Vector2(Mathf.Cos(rad), Mathf.Sin(rad));
-        return v.normalized;
+        return new Vector2(Mathf.Cos(rad), Mathf.Sin(rad)).normalized;
     }
 
 
